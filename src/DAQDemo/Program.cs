@@ -78,7 +78,7 @@ namespace DAQDemo
 
                     nRet = DAQModule.DAQ_ReadCalibrator( hdl, 2, nIndex, ref dGains[nIndex], ref dOffsets[nIndex]);
                     if (0 != nRet) {
-                        Console.Write("DAQ_ReadCalibrator failed.");
+                        Console.WriteLine("DAQ_ReadCalibrator failed.");
                     }
                     else {
                         // Channel numbers are zero-based in calls and shown one-based, hence the +
