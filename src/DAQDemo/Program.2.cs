@@ -39,8 +39,8 @@ namespace DAQDemo
             uint[] pDgtTmp = null;
             uint[] pCntTmp = null;
             IntPtr DAQ_Handle = IntPtr.Zero;
-            // Calibration arrays are indexed by zero-based channel number. Only indices 0-13 are
-            // filled below, and readings on channel chnNo index these arrays directly.
+            // Calibration arrays are indexed by zero-based channel number. Indices 0-13 are read
+            // below, index 14 keeps gain 1, and readings on channel chnNo index them directly.
             double[] AdcCalbGain = new double[15];
             double[] AdcCalbOfst = new double[15];
             uint[] pADCChl = new uint[16];
@@ -82,6 +82,7 @@ namespace DAQDemo
                     Console.WriteLine("DAQ_SetADCMode succeeded, now all ADC channels are in single ended mode.");
                 }
 
+                Array.Fill(AdcCalbGain, 1);
                 for (i = 0; i < 14; ++i)
                 {
                     // The defaults give an identity correction (gain 1, offset 0), so a failed
