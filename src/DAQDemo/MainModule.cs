@@ -61,7 +61,7 @@ namespace DAQDemo
                 int i;
 
                 result = DAQModule.DAQ_Open(ref DAQ_Handle);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_Open execution failed.");
                     // With no handle there is nothing to configure or close, so the demo stops
@@ -73,7 +73,7 @@ namespace DAQDemo
                     Console.WriteLine("DAQ_Open succeeded, now device is connected.");
                 }
 
-                if (0UL != DAQModule.DAQ_SetADCMode(DAQ_Handle, 2))
+                if (0 != DAQModule.DAQ_SetADCMode(DAQ_Handle, 2))
                 {
                     Console.WriteLine("DAQ_SetADCMode failed.");
                 }
@@ -89,7 +89,7 @@ namespace DAQDemo
                     // calibrator read leaves raw voltages unchanged.
                     AdcCalbGain[i] = 1;
                     AdcCalbOfst[i] = 0;
-                    if (0UL != DAQModule.DAQ_ReadCalibrator(DAQ_Handle, 2, (uint)i, ref AdcCalbGain[i], ref AdcCalbOfst[i]))
+                    if (0 != DAQModule.DAQ_ReadCalibrator(DAQ_Handle, 2, (uint)i, ref AdcCalbGain[i], ref AdcCalbOfst[i]))
                     {
                         Console.WriteLine("DAQ_ReadCalibrator failed.");
                     }
@@ -105,7 +105,7 @@ namespace DAQDemo
                 chnOnOff = 1;
                 chnRang = 1;
                 result = DAQModule.DAQ_SetADCConf(DAQ_Handle, chnNo, chnOnOff, chnRang);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_SetADCConf failed.");
                 }
@@ -116,7 +116,7 @@ namespace DAQDemo
 
                 chnNo = 7;
                 result = DAQModule.DAQ_SetADCConf(DAQ_Handle, chnNo, chnOnOff, chnRang);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_SetADCConf failed.");
                 }
@@ -127,7 +127,7 @@ namespace DAQDemo
 
                 rate = 100;
                 result = DAQModule.DAQ_SetADCRate(DAQ_Handle, rate);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_SetADCRate failed.");
                 }
@@ -139,7 +139,7 @@ namespace DAQDemo
                 pdVolt = 0;
                 chnNo = 7;
                 result = DAQModule.DAQ_ReadADC(DAQ_Handle, chnNo, ref pdVolt);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadADC failed.");
                 }
@@ -153,13 +153,13 @@ namespace DAQDemo
                 pDgt = 0;
                 chnNo = 0;
                 result = DAQModule.DAQ_ReadDgt(DAQ_Handle, chnNo, ref pDgt);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadDgt failed.");
                 }
                 else
                 {
-                    Console.WriteLine("DAQ_ReadDgt success, status of digit input channel {0} is {1}.", chnNo + 1, 0UL != pDgt ? "high" : "low");
+                    Console.WriteLine("DAQ_ReadDgt success, status of digit input channel {0} is {1}.", chnNo + 1, 0 != pDgt ? "high" : "low");
                 }
 
                 // Element 0 holds the channel count and elements 1..n the channel numbers. The
@@ -167,7 +167,7 @@ namespace DAQDemo
                 pDgtTmp = new uint[7];
                 chndgt = new uint[6];
                 result = DAQModule.DAQ_ReadDgts(DAQ_Handle, pDgtTmp, chndgt);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadDgts failed.");
                 }
@@ -182,7 +182,7 @@ namespace DAQDemo
                         // states start at index 0.
                         for (uint j = 0; j <= pDgtTmp[0] - 1; j++)
                         {
-                            Console.WriteLine("status of digit input channel {0} is {1} ", (pDgtTmp[j + 1] + 1), 0UL != chndgt[j] ? "high" : "low");
+                            Console.WriteLine("status of digit input channel {0} is {1} ", (pDgtTmp[j + 1] + 1), 0 != chndgt[j] ? "high" : "low");
                         }
                     }
                 }
@@ -190,7 +190,7 @@ namespace DAQDemo
                 chnNo = 0;
                 chnOnOff = 1;
                 result = DAQModule.DAQ_SetCnterConf(DAQ_Handle, chnNo, chnOnOff);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_SetCnterConf failed.");
                 }
@@ -201,7 +201,7 @@ namespace DAQDemo
 
                 chnNo = 1;
                 result = DAQModule.DAQ_SetCnterConf(DAQ_Handle, chnNo, chnOnOff);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_SetCnterConf failed.");
                 }
@@ -213,7 +213,7 @@ namespace DAQDemo
                 chnNo = 0;
                 pCnter = 0;
                 result = DAQModule.DAQ_ReadCnter(DAQ_Handle, chnNo, ref pCnter);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadCnter failed.");
                 }
@@ -227,7 +227,7 @@ namespace DAQDemo
                 pCntTmp = new uint[4];
                 cnt = new uint[3];
                 result = DAQModule.DAQ_ReadCnters(DAQ_Handle, pCntTmp, cnt);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadCnters failed.");
                 }
@@ -247,7 +247,7 @@ namespace DAQDemo
                 // must still suit DAQ_ReadAll. pADCChl has 16 slots (count plus 15 channels) to
                 // match the 15 voltages.
                 result = DAQModule.DAQ_ReadAll(DAQ_Handle, pADCChl, pVolts, pDgtTmp, chndgt, pCntTmp, cnt);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadAll failed.");
                 }
@@ -269,7 +269,7 @@ namespace DAQDemo
                     {
                         for (uint k = 0; k <= pDgtTmp[0] - 1; k++)
                         {
-                            Console.WriteLine("status of digit input channel {0} is {1}.", (pDgtTmp[k + 1] + 1), 0UL != chndgt[k] ? "high" : "low");
+                            Console.WriteLine("status of digit input channel {0} is {1}.", (pDgtTmp[k + 1] + 1), 0 != chndgt[k] ? "high" : "low");
                         }
                     }
 
@@ -283,7 +283,7 @@ namespace DAQDemo
                 }
 
                 result = DAQModule.DAQ_ReadADCs(DAQ_Handle, pADCChl, pVolts);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadADCs failed.");
                 }
@@ -302,7 +302,7 @@ namespace DAQDemo
 
                 chnNo = 0;
                 result = DAQModule.DAQ_WriteDACVolt(DAQ_Handle, chnNo, 65535);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_WriteDACVolt failed.");
                 }
@@ -314,7 +314,7 @@ namespace DAQDemo
                 chnNo = 1;
                 rate = 1000;
                 result = DAQModule.DAQ_WriteDACWave(DAQ_Handle, chnNo, rate, 4);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_WriteDACWave failed.");
                 }
@@ -326,20 +326,20 @@ namespace DAQDemo
                 chnNo = 1;
                 pDgt = 0;
                 result = DAQModule.DAQ_WriteDgtStatus(DAQ_Handle, chnNo, pDgt);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_WriteDgtStatus failed.");
                 }
                 else
                 {
-                    Console.WriteLine("DAQ_WriteDgtStatus succeeded, digit output channel {0} is {1}.", chnNo + 1, 0UL != pDgt ? "high" : "low");
+                    Console.WriteLine("DAQ_WriteDgtStatus succeeded, digit output channel {0} is {1}.", chnNo + 1, 0 != pDgt ? "high" : "low");
                 }
 
                 chnNo = 0;
                 SquareSignalPeriod = 1;
                 uDuty = 50;
                 result = DAQModule.DAQ_WriteDgtPWM(DAQ_Handle, chnNo, SquareSignalPeriod, uDuty);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_WriteDgtPWM failed.");
                 }
@@ -354,7 +354,7 @@ namespace DAQDemo
                 // the sampling interval in microseconds. pLen reports how many samples were
                 // written to pdBlockVlot.
                 result = DAQModule.DAQ_ReadADCEx(DAQ_Handle, chnNo, 0, 1000, rate, ref pLen, pdBlockVlot);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadADCEx failed.");
                 }
@@ -372,7 +372,7 @@ namespace DAQDemo
                 }
 
                 result = DAQModule.DAQ_Close(DAQ_Handle);
-                if (0UL != result)
+                if (0 != result)
                 {
                     Console.WriteLine("DAQ_Close failed.");
                 }
