@@ -35,9 +35,9 @@ namespace DAQDemo
             uint rate;
             double pdVolt = 0;
             uint pDgt = 0;
-            uint[] chndgt = null;
-            uint[] pDgtTmp = null;
-            uint[] pCntTmp = null;
+            uint[] pDgts = null;
+            uint[] pDgtChnNo = null;
+            uint[] pCntChnNo = null;
             IntPtr DAQ_Handle = IntPtr.Zero;
             // Calibration arrays are indexed by zero-based channel number. Indices 0-13 are read
             // below, index 14 keeps gain 1, and readings on channel chnNo index them directly.
@@ -51,7 +51,7 @@ namespace DAQDemo
             uint uDuty = 0;
             // Holds the block read by DAQ_ReadADCEx. Its 1001 elements leave room for the 1000
             // passed to that call plus one spare.
-            double[] pdBlockVlot = new double[1001];
+            double[] pdBlockVolts = new double[1001];
             uint pLen = 0;
 
             try
@@ -164,9 +164,9 @@ namespace DAQDemo
 
                 // Element 0 holds the channel count and elements 1..n the channel numbers. The
                 // value array holds one entry per listed channel, so it is one shorter.
-                pDgtTmp = new uint[7];
-                chndgt = new uint[6];
-                result = DAQModule.DAQ_ReadDgts(DAQ_Handle, pDgtTmp, chndgt);
+                pDgtChnNo = new uint[7];
+                pDgts = new uint[6];
+                result = DAQModule.DAQ_ReadDgts(DAQ_Handle, pDgtChnNo, pDgts);
                 if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadDgts failed.");
@@ -174,15 +174,15 @@ namespace DAQDemo
                 else
                 {
                     Console.WriteLine("DAQ_ReadDgts succeeded.");
-                    // The count check is needed because pDgtTmp[0] - 1 on an unsigned zero would
+                    // The count check is needed because pDgtChnNo[0] - 1 on an unsigned zero would
                     // wrap to uint.MaxValue and the loop would run off the arrays.
-                    if (pDgtTmp[0] > 0)
+                    if (pDgtChnNo[0] > 0)
                     {
                         // Channel numbers start at index j + 1 because index 0 is the count, while
                         // states start at index 0.
-                        for (uint j = 0; j <= pDgtTmp[0] - 1; j++)
+                        for (uint j = 0; j <= pDgtChnNo[0] - 1; j++)
                         {
-                            Console.WriteLine("status of digit input channel {0} is {1} ", (pDgtTmp[j + 1] + 1), 0 != chndgt[j] ? "high" : "low");
+                            Console.WriteLine("status of digit input channel {0} is {1} ", (pDgtChnNo[j + 1] + 1), 0 != pDgts[j] ? "high" : "low");
                         }
                     }
                 }
@@ -224,9 +224,9 @@ namespace DAQDemo
 
                 // Same layout as the digital buffers: count first, then channel numbers, with the
                 // counts in a value array one element shorter.
-                pCntTmp = new uint[4];
+                pCntChnNo = new uint[4];
                 cnt = new uint[3];
-                result = DAQModule.DAQ_ReadCnters(DAQ_Handle, pCntTmp, cnt);
+                result = DAQModule.DAQ_ReadCnters(DAQ_Handle, pCntChnNo, cnt);
                 if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadCnters failed.");
@@ -234,11 +234,11 @@ namespace DAQDemo
                 else
                 {
                     Console.WriteLine("DAQ_ReadCnters succeeded.");
-                    if (pCntTmp[0] > 0)
+                    if (pCntChnNo[0] > 0)
                     {
-                        for (uint k = 0; k <= pCntTmp[0] - 1; k++)
+                        for (uint k = 0; k <= pCntChnNo[0] - 1; k++)
                         {
-                            Console.WriteLine("number of failing edges counted by counter {0} is {1}.", (pCntTmp[k + 1] + 1), cnt[k]);
+                            Console.WriteLine("number of failing edges counted by counter {0} is {1}.", (pCntChnNo[k + 1] + 1), cnt[k]);
                         }
                     }
                 }
@@ -246,7 +246,7 @@ namespace DAQDemo
                 // The digital and counter arrays from the earlier reads are reused, so their sizes
                 // must still suit DAQ_ReadAll. pADCChl has 16 slots (count plus 15 channels) to
                 // match the 15 voltages.
-                result = DAQModule.DAQ_ReadAll(DAQ_Handle, pADCChl, pVolts, pDgtTmp, chndgt, pCntTmp, cnt);
+                result = DAQModule.DAQ_ReadAll(DAQ_Handle, pADCChl, pVolts, pDgtChnNo, pDgts, pCntChnNo, cnt);
                 if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadAll failed.");
@@ -265,19 +265,19 @@ namespace DAQDemo
                         }
                     }
 
-                    if (pDgtTmp[0] > 0)
+                    if (pDgtChnNo[0] > 0)
                     {
-                        for (uint k = 0; k <= pDgtTmp[0] - 1; k++)
+                        for (uint k = 0; k <= pDgtChnNo[0] - 1; k++)
                         {
-                            Console.WriteLine("status of digit input channel {0} is {1}.", (pDgtTmp[k + 1] + 1), 0 != chndgt[k] ? "high" : "low");
+                            Console.WriteLine("status of digit input channel {0} is {1}.", (pDgtChnNo[k + 1] + 1), 0 != pDgts[k] ? "high" : "low");
                         }
                     }
 
-                    if (pCntTmp[0] > 0)
+                    if (pCntChnNo[0] > 0)
                     {
-                        for (uint k = 0; k <= pCntTmp[0] - 1; k++)
+                        for (uint k = 0; k <= pCntChnNo[0] - 1; k++)
                         {
-                            Console.WriteLine("number of failing edges counted by counter {0} is {1}.", (pCntTmp[k + 1] + 1), cnt[k]);
+                            Console.WriteLine("number of failing edges counted by counter {0} is {1}.", (pCntChnNo[k + 1] + 1), cnt[k]);
                         }
                     }
                 }
@@ -352,8 +352,8 @@ namespace DAQDemo
                 rate = 1000;
                 // The fourth argument is passed to the chnnorang parameter, and rate goes in as
                 // the sampling interval in microseconds. pLen reports how many samples were
-                // written to pdBlockVlot.
-                result = DAQModule.DAQ_ReadADCEx(DAQ_Handle, chnNo, 0, 1000, rate, ref pLen, pdBlockVlot);
+                // written to pdBlockVolts.
+                result = DAQModule.DAQ_ReadADCEx(DAQ_Handle, chnNo, 0, 1000, rate, ref pLen, pdBlockVolts);
                 if (0 != result)
                 {
                     Console.WriteLine("DAQ_ReadADCEx failed.");
@@ -366,7 +366,7 @@ namespace DAQDemo
                     {
                         for (uint k = 0; k <= pLen - 1; k++)
                         {
-                            Console.WriteLine("arrBlockVolts[{0}]: {1}", k, AdcCalbGain[chnNo] * pdBlockVlot[k] + AdcCalbOfst[chnNo]);
+                            Console.WriteLine("arrBlockVolts[{0}]: {1}", k, AdcCalbGain[chnNo] * pdBlockVolts[k] + AdcCalbOfst[chnNo]);
                         }
                     }
                 }
