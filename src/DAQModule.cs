@@ -13,7 +13,7 @@ public static class DAQModule
 	/// It stays IntPtr.Zero if nothing is written.
 	/// </summary>
 	[DllImport("DAQUSBx64.dll", EntryPoint = "DAQ_Open")]
-	public static extern uint DAQ_Open(ref System.IntPtr p_DAQ_Handle);
+	public static extern uint DAQ_Open(ref IntPtr p_DAQ_Handle);
 
 	[DllImport("DAQUSBx64.dll", EntryPoint = "DAQ_Close")]
 	public static extern uint DAQ_Close(IntPtr p_DAQ_Handle);
@@ -51,11 +51,11 @@ public static class DAQModule
 	public static extern uint DAQ_ReadADCs(IntPtr p_DAQ_Handle, uint[] pChnNo, double[] pdVolts);
 
 	/// <summary>
-	/// pLen is passed by ref and holds the number of samples written into pdVlots on return.
-	/// pdVlots must be large enough for the block requested.
+	/// pLen is passed by ref and holds the number of samples written into pdVolts on return.
+	/// pdVolts must be large enough for the block requested.
 	/// </summary>
 	[DllImport("DAQUSBx64.dll", EntryPoint = "DAQ_ReadADCEx")]
-	public static extern uint DAQ_ReadADCEx(IntPtr p_DAQ_Handle, uint chnno, uint chnonoff, uint chnnorang, uint smpinterval, ref uint pLen, double[] pdVlots);
+	public static extern uint DAQ_ReadADCEx(IntPtr p_DAQ_Handle, uint chnno, uint bTrigger, uint inCnt, uint smpinterval, ref uint pLen, double[] pdVolts);
 
 	[DllImport("DAQUSBx64.dll", EntryPoint = "DAQ_ReadDgts")]
 	public static extern uint DAQ_ReadDgts(IntPtr p_DAQ_Handle, uint[] pChnNo, uint[] pDgts);

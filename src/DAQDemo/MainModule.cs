@@ -350,7 +350,7 @@ namespace DAQDemo
 
                 chnNo = 7;
                 rate = 1000;
-                // The fourth argument is passed to the chnnorang parameter, and rate goes in as
+                // The fourth argument is the number of samples to read (inCnt), and rate goes in as
                 // the sampling interval in microseconds. pLen reports how many samples were
                 // written to pdBlockVolts.
                 result = DAQModule.DAQ_ReadADCEx(DAQ_Handle, chnNo, 0, 1000, rate, ref pLen, pdBlockVolts);
